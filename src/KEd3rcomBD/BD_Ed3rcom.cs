@@ -1,0 +1,568 @@
+using System;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using Midas;
+using KactusDiscovery;
+using KEd3rcomBD.ServiceReference;
+using System.Runtime.CompilerServices;
+
+namespace KEd3rcomBD
+{
+	[ClassInterface(ClassInterfaceType.AutoDual), Guid("C0041C55-843A-4BA9-875A-92FE25C9132E"), ComVisible(true), ProgId("KEd3rcomBD.KEd3rcom")]
+	public class KEd3rcom : IKEd3rcom, Midas.IAppServer, IDisposable
+	{
+		private IKEd3rcomWCF com;
+		private object g_data_in;
+		private object g_data_out;
+		private string g_Txterror;
+		private string g_valueA;
+		private string g_valueB;
+
+		private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+
+		public KEd3rcom()
+		{
+		}
+
+		private void InicializaServer()
+		{
+			Set_Appserver(g_valueA, g_valueB);
+			int result = this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror);
+			bool flag = result == 1;
+			if (flag)
+			{
+				throw new COMException(g_Txterror);
+			}
+		}
+
+		public void Set_Appserver(string valueA, string valueB)
+		{
+			this.g_valueA = valueA;
+			this.g_valueB = valueB;
+			ServiceWrapper<IKEd3rcomWCF> serviceWrapper = new ServiceWrapper<IKEd3rcomWCF>(valueA, valueB);
+			this.com = serviceWrapper.Channel;
+		}
+
+		public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+		{
+			object obj;
+			try
+			{
+				object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				bool value = obj2 == null;
+				if (value)
+				{
+					obj = DBNull.Value;
+				}
+				else
+				{
+					obj = obj2;
+				}
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException)
+			{
+                InicializaServer();
+                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				bool value2 = obj3 == null;
+				if (value2)
+				{
+					obj = DBNull.Value;
+				}
+				else
+				{
+					obj = obj3;
+				}
+			}
+			catch (TimeoutException)
+			{
+                InicializaServer();
+                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				bool value3 = obj4 == null;
+				if (value3)
+				{
+					obj = DBNull.Value;
+				}
+				else
+				{
+					obj = obj4;
+				}
+			}
+			catch (Exception ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + ex2.Message);
+			}
+			return obj;
+		}
+
+		public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+		{
+			bool flag = CommandText == null;
+			if (flag)
+			{
+				CommandText = "";
+			}
+			bool flag2 = Params is DBNull;
+			if (flag2)
+			{
+				Params = "";
+			}
+			object[] array;
+			bool flag3 = Params is object[] && !(Params is DBNull);
+			if (flag3)
+			{
+				array = (object[])Params;
+			}
+			else
+			{
+				array = new object[1];
+				bool flag4 = Params != null;
+				if (flag4)
+				{
+					array[0] = Params;
+				}
+			}
+			try
+			{
+                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
+                Params = "";
+                return obj2;
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException)
+			{
+                InicializaServer();
+                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
+                Params = "";
+                return obj3;
+			}
+			catch (TimeoutException)
+			{
+                InicializaServer();
+                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
+                Params = "";
+                return obj4;
+			}
+			catch (Exception ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + ex2.Message);
+			}
+		}
+
+		public object AS_DataRequest(string ProviderName, object Data)
+		{
+			object[] array;
+			bool flag = !(Data is DBNull);
+			if (flag)
+			{
+				array = (object[])Data;
+			}
+			else
+			{
+				array = new object[1];
+				array[0] = "";
+			}
+			object obj;
+			try
+			{
+				obj = this.com.AS_DataRequest(ProviderName, array);
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException)
+			{
+                InicializaServer();
+                obj = this.com.AS_DataRequest(ProviderName, array);
+			}
+			catch (TimeoutException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + this.Message);
+			}
+			catch (Exception ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + ex3.Message);
+			}
+			return obj;
+		}
+
+		public object AS_GetProviderNames()
+		{
+			object obj;
+			try
+			{
+				obj = this.com.AS_GetProviderNames();
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException)
+			{
+                InicializaServer();
+                obj = this.com.AS_GetProviderNames();
+			}
+			catch (TimeoutException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + this.Message);
+			}
+			catch (Exception ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + ex3.Message);
+			}
+			return obj;
+		}
+
+		public object AS_GetParams(string ProviderName, ref object OwnerData)
+		{
+			object result;
+			try
+			{
+				result = this.com.AS_GetParams(ProviderName, ref OwnerData);
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException)
+			{
+                InicializaServer();
+                result = this.com.AS_GetParams(ProviderName, ref OwnerData);
+			}
+			catch (TimeoutException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + this.Message);
+			}
+			catch (Exception ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + ex3.Message);
+			}
+			return result;
+		}
+
+		public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+		{
+			object result;
+			try
+			{
+				result = this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException)
+			{
+                InicializaServer();
+                result = this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+			}
+			catch (TimeoutException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + this.Message);
+			}
+			catch (Exception ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + ex3.Message);
+			}
+			return result;
+		}
+
+		public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+		{
+			try
+			{
+				this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				throw new COMException(ex2.Message);
+			}
+			catch (TimeoutException ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + this.Message);
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + ex4.Message);
+			}
+		}
+
+		public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+		{
+			int result;
+			try
+			{
+				this.g_data_in = p_data_in;
+				object[] pDataIN = (object[])p_data_in;
+				object[] array;
+				int num = this.com.ProgramLogin(pDataIN, out array, out p_txtError);
+				p_data_out = array;
+				result = num;
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				p_data_out = 0;
+				p_txtError = ex2.Message;
+				result = 0;
+			}
+			catch (TimeoutException ex3)
+			{
+				p_data_out = 0;
+				p_txtError = ex3.Message;
+				result = 0;
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.Message);
+			}
+			return result;
+		}
+
+		public int Generic(object pDataIN, out object pDataOUT)
+		{
+			object[] array;
+			bool flag = pDataIN is DBNull;
+			if (flag)
+			{
+				array = new object[1];
+				array[0] = "";
+			}
+			else
+			{
+				array = (object[])pDataIN;
+			}
+			int result;
+			try
+			{
+				object[] array2;
+				int num = this.com.Generic(array, out array2);
+				pDataOUT = array2;
+				result = num;
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + this.Message);
+			}
+			catch (TimeoutException ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + this.Message);
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + ex4.Message);
+			}
+			return result;
+		}
+
+		public DateTime BuscarFechaServidor()
+		{
+			DateTime result;
+			try
+			{
+				result = this.com.BuscarFechaServidor();
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + "  " + this.Message);
+			}
+			catch (TimeoutException ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + "  " + this.Message);
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + "  " + ex4.Message);
+			}
+			return result;
+		}
+
+		public void ActualizarSalidas(string pStCodProg)
+		{
+			try
+			{
+				this.com.ActualizarSalidas(pStCodProg);
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + "  " + this.Message);
+			}
+			catch (TimeoutException ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + "  " + this.Message);
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + "  " + ex4.Message);
+			}
+		}
+
+		public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+		{
+			try
+			{
+				object[] pArrPrograma2 = (object[])pArrPrograma;
+				object[] array;
+				this.com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out array);
+				pDataOUT = array;
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + "  " + this.Message);
+			}
+			catch (TimeoutException ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + "  " + this.Message);
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + "  " + ex4.Message);
+			}
+		}
+
+		public int GenerarRMT(object pDataIN)
+		{
+			int result;
+			try
+			{
+				object[] pDataIN2 = (object[])pDataIN;
+				int num = this.com.GenerarRMT(pDataIN2);
+				result = num;
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + "  " + this.Message);
+			}
+			catch (TimeoutException ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + "  " + this.Message);
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + "  " + ex4.Message);
+			}
+			return result;
+		}
+
+		public void AsignaEmpresa(object pDataIN)
+		{
+			try
+			{
+				object[] pDataIN2 = (object[])pDataIN;
+				this.com.AsignaEmpresa(pDataIN2);
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException ex2)
+			{
+				throw new COMException(ex2.GetType().FullName + "  " + this.Message);
+			}
+			catch (TimeoutException ex3)
+			{
+				throw new COMException(ex3.GetType().FullName + "  " + this.Message);
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + "  " + ex4.Message);
+			}
+		}
+
+		public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+		{
+			int result;
+			try
+			{
+				object[] pDataIN2 = (object[])pDataIN;
+				object[] array;
+				int num = this.com.EjecutarSQL(pDataIN2, out array, out pStError);
+				pDataOUT = array;
+				result = num;
+			}
+			catch (FaultException ex)
+			{
+				throw new COMException(ex.Message);
+			}
+			catch (CommunicationException)
+			{
+                InicializaServer();
+                object[] pDataIN3 = (object[])pDataIN;
+                object[] array2;
+                int num2 = this.com.EjecutarSQL(pDataIN3, out array2, out pStError);
+                pDataOUT = array2;
+                result = num2;
+			}
+			catch (TimeoutException)
+			{
+                InicializaServer();
+                object[] pDataIN4 = (object[])pDataIN;
+                object[] array3;
+                int num3 = this.com.EjecutarSQL(pDataIN4, out array3, out pStError);
+                pDataOUT = array3;
+                result = num3;
+			}
+			catch (Exception ex4)
+			{
+				throw new COMException(ex4.GetType().FullName + "  " + ex4.Message);
+			}
+			return result;
+		}
+
+		private void OnChannelFaulted(object sender, EventArgs e)
+		{
+		}
+
+		public void Dispose()
+		{
+			bool flag = this.com != null;
+			if (flag)
+			{
+				IClientChannel channel = (IClientChannel)this.com;
+				bool flag2 = channel.State == CommunicationState.Faulted;
+				if (flag2)
+				{
+					channel.Abort();
+				}
+				else
+				{
+					channel.Close();
+				}
+			}
+		}
+	}
+}
