@@ -156,28 +156,41 @@ namespace KEd3rcomWCF
 		}
 	}
 
-	// Aborta la sesion inactiva por mas del tiempo dado, y pone RelatesTo en las respuestas de falla, que Mono omite.
+	// Aborta cada sesion inactiva por mas del tiempo dado, como el tiempo de inactividad del servidor real, y pone
+	// RelatesTo en las respuestas de falla, que Mono omite. Aborta desde un reloj y no en la llamada siguiente: el
+	// listener de Mono pierde a veces la conexion que llega mientras cierra otra, y el cliente reconecta enseguida.
 	public class Inactividad : IEndpointBehavior, IDispatchMessageInspector
 	{
 		private readonly TimeSpan limite;
-		private readonly Dictionary<string, DateTime> ultimas = new Dictionary<string, DateTime>();
+		private readonly Dictionary<IContextChannel, DateTime> ultimas = new Dictionary<IContextChannel, DateTime>();
+		private readonly Timer reloj;
 
 		public Inactividad(TimeSpan limite)
 		{
 			this.limite = limite;
+			this.reloj = new Timer(this.Revisar, null, 500, 500);
+		}
+
+		private void Revisar(object estado)
+		{
+			lock (this.ultimas)
+			{
+				foreach (IContextChannel canal in new List<IContextChannel>(this.ultimas.Keys))
+				{
+					if (DateTime.Now - this.ultimas[canal] > this.limite)
+					{
+						this.ultimas.Remove(canal);
+						canal.Abort();
+					}
+				}
+			}
 		}
 
 		public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
 		{
-			string sesion = OperationContext.Current.SessionId;
-			DateTime ultima;
 			lock (this.ultimas)
 			{
-				if (this.ultimas.TryGetValue(sesion, out ultima) && DateTime.Now - ultima > this.limite)
-				{
-					OperationContext.Current.Channel.Abort();
-				}
-				this.ultimas[sesion] = DateTime.Now;
+				this.ultimas[OperationContext.Current.Channel] = DateTime.Now;
 			}
 			return request.Headers.MessageId;
 		}

@@ -43,7 +43,6 @@ namespace KEd3rcomBD.Tests
 			KEd3rcom kactus = this.servidor.Conectar("ana");
 			Thread.Sleep(3000);
 			Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => kactus.Generic(new object[] { "a" }, out object salida)).Message);
-			kactus.Dispose();
 		}
 
 		[Fact]

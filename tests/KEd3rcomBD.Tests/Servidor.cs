@@ -37,10 +37,19 @@ namespace KEd3rcomBD.Tests
 			return puerto;
 		}
 
-		public KEd3rcom Conectar(string usuario)
+		// El listener net.tcp de Mono a veces no atiende, hasta que el cliente se rinde al minuto, una conexion
+		// que llega justo cuando se cierra otra sesion: cada cliente nuevo espera un poco antes de abrir la suya.
+		public KEd3rcom Nuevo()
 		{
+			Thread.Sleep(300);
 			KEd3rcom kactus = new KEd3rcom();
 			kactus.Set_Appserver(this.Direccion, "KEd3rcom");
+			return kactus;
+		}
+
+		public KEd3rcom Conectar(string usuario)
+		{
+			KEd3rcom kactus = this.Nuevo();
 			kactus.ProgramLogin(new object[] { usuario, "clave" }, out object datos, out string error);
 			return kactus;
 		}

@@ -24,8 +24,7 @@ namespace KEd3rcomBD.Tests
 		[Fact]
 		public void ProgramLogin_DevuelveLosDatosDelServidor()
 		{
-			using KEd3rcom kactus = new KEd3rcom();
-			kactus.Set_Appserver(this.servidor.Direccion, "KEd3rcom");
+			using KEd3rcom kactus = this.servidor.Nuevo();
 			Assert.Equal(0, kactus.ProgramLogin(new object[] { "juan", "clave" }, out object datos, out string error));
 			Assert.Equal("juan", ((object[])datos)[0]);
 			Assert.IsType<DateTime>(((object[])datos)[1]);
@@ -34,8 +33,7 @@ namespace KEd3rcomBD.Tests
 		[Fact]
 		public void ProgramLogin_RechazadoOInalcanzable()
 		{
-			using KEd3rcom kactus = new KEd3rcom();
-			kactus.Set_Appserver(this.servidor.Direccion, "KEd3rcom");
+			using KEd3rcom kactus = this.servidor.Nuevo();
 			Assert.Equal(1, kactus.ProgramLogin(new object[] { "", "clave" }, out object datos, out string error));
 			Assert.Equal("Usuario no valido", error);
 
