@@ -157,30 +157,33 @@ namespace KEd3rcomWCF
 	}
 
 	// Aborta cada sesion inactiva por mas del tiempo dado, como el tiempo de inactividad del servidor real, y pone
-	// RelatesTo en las respuestas de falla, que Mono omite. Aborta desde un reloj y no en la llamada siguiente: el
+	// RelatesTo en las respuestas de falla, que Mono omite. Aborta desde un hilo propio y no en la llamada siguiente: el
 	// listener de Mono pierde a veces la conexion que llega mientras cierra otra, y el cliente reconecta enseguida.
 	public class Inactividad : IEndpointBehavior, IDispatchMessageInspector
 	{
 		private readonly TimeSpan limite;
 		private readonly Dictionary<IContextChannel, DateTime> ultimas = new Dictionary<IContextChannel, DateTime>();
-		private readonly Timer reloj;
 
 		public Inactividad(TimeSpan limite)
 		{
 			this.limite = limite;
-			this.reloj = new Timer(this.Revisar, null, 500, 500);
+			new Thread(this.Revisar) { IsBackground = true }.Start();
 		}
 
-		private void Revisar(object estado)
+		private void Revisar()
 		{
-			lock (this.ultimas)
+			while (true)
 			{
-				foreach (IContextChannel canal in new List<IContextChannel>(this.ultimas.Keys))
+				Thread.Sleep(500);
+				lock (this.ultimas)
 				{
-					if (DateTime.Now - this.ultimas[canal] > this.limite)
+					foreach (IContextChannel canal in new List<IContextChannel>(this.ultimas.Keys))
 					{
-						this.ultimas.Remove(canal);
-						canal.Abort();
+						if (DateTime.Now - this.ultimas[canal] > this.limite)
+						{
+							this.ultimas.Remove(canal);
+							canal.Abort();
+						}
 					}
 				}
 			}
