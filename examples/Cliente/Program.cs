@@ -23,8 +23,9 @@ class Cliente
 			}
 			Console.WriteLine("Datos del login: " + string.Join(", ", login));
 			IAppServer appServer = kactus;
-			string proveedor = appServer.AS_GetProviderNames().ToString().Split(',')[0];
-			Console.WriteLine("Proveedores: " + appServer.AS_GetProviderNames());
+			string proveedores = appServer.AS_GetProviderNames().ToString();
+			Console.WriteLine("Proveedores: " + proveedores);
+			string proveedor = proveedores.Split(',')[0];
 			int registros;
 			object parametros = DBNull.Value;
 			object ownerData = null;
