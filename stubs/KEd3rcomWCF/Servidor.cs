@@ -101,14 +101,15 @@ namespace KEd3rcomWCF
 
 		public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
 		{
+			string usuario = Texto(pDataIN[0]);
 			pDataOUT = null;
 			pStError = "";
-			if (string.IsNullOrEmpty(Texto(pDataIN[0])))
+			if (string.IsNullOrEmpty(usuario))
 			{
 				pStError = "Usuario no valido";
 				return 1;
 			}
-			this.usuario = Texto(pDataIN[0]);
+			this.usuario = usuario;
 			pDataOUT = new object[] { this.usuario, DateTime.Now };
 			return 0;
 		}
