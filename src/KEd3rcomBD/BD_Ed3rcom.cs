@@ -77,19 +77,9 @@ namespace KEd3rcomBD
 					obj = obj3;
 				}
 			}
-			catch (TimeoutException)
+			catch (TimeoutException ex3)
 			{
-                InicializaServer();
-                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				bool value3 = obj4 == null;
-				if (value3)
-				{
-					obj = DBNull.Value;
-				}
-				else
-				{
-					obj = obj4;
-				}
+				throw new COMException(ex3.GetType().FullName + this.Message);
 			}
 			catch (Exception ex2)
 			{
@@ -527,14 +517,9 @@ namespace KEd3rcomBD
                 pDataOUT = array2;
                 result = num2;
 			}
-			catch (TimeoutException)
+			catch (TimeoutException ex3)
 			{
-                InicializaServer();
-                object[] pDataIN4 = (object[])pDataIN;
-                object[] array3;
-                int num3 = this.com.EjecutarSQL(pDataIN4, out array3, out pStError);
-                pDataOUT = array3;
-                result = num3;
+				throw new COMException(ex3.GetType().FullName + "  " + this.Message);
 			}
 			catch (Exception ex4)
 			{

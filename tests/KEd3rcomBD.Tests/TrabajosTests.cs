@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using System.Text;
 using KEd3rcomBD;
 using Midas;
@@ -149,6 +151,24 @@ namespace KEd3rcomBD.Tests
 			Assert.Equal(0, kactus.EjecutarSQL(new object[] { "select 1" }, out object salida, out string error));
 			Assert.Equal(new object[] { "juan", "", "select 1" }, salida);
 			Assert.Equal("", error);
+		}
+
+		// Tras un tiempo agotado el servidor pudo haber hecho ya la escritura: no se envia otra vez.
+		[Fact]
+		public void TiempoAgotado_NoRepiteLaEscritura()
+		{
+			using KEd3rcom kactus = this.servidor.Conectar("eva");
+			TiempoMinimo(kactus);
+			Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "update nomina" }, out object salida, out string error));
+			using KEd3rcom otro = this.servidor.Conectar("eva");
+			TiempoMinimo(otro);
+			object ownerData = null;
+			Assert.Throws<COMException>(() => otro.AS_ApplyUpdates("nomina", new byte[] { 1 }, -1, out int errores, ref ownerData));
+		}
+
+		private static void TiempoMinimo(KEd3rcom kactus)
+		{
+			((IContextChannel)typeof(KEd3rcom).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kactus)).OperationTimeout = TimeSpan.FromTicks(1);
 		}
 
 		[Fact]
