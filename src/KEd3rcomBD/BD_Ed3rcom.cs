@@ -4,7 +4,6 @@ using System.ServiceModel;
 using Midas;
 using KactusDiscovery;
 using KEd3rcomBD.ServiceReference;
-using System.Runtime.CompilerServices;
 
 namespace KEd3rcomBD
 {
