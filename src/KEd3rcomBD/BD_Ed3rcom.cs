@@ -27,8 +27,7 @@ namespace KEd3rcomBD
 		{
 			Set_Appserver(g_valueA, g_valueB);
 			int result = this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror);
-			bool flag = result == 1;
-			if (flag)
+			if (result == 1)
 			{
 				throw new COMException(g_Txterror);
 			}
@@ -48,8 +47,7 @@ namespace KEd3rcomBD
 			try
 			{
 				object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				bool value = obj2 == null;
-				if (value)
+				if (obj2 == null)
 				{
 					obj = DBNull.Value;
 				}
@@ -66,8 +64,7 @@ namespace KEd3rcomBD
 			{
                 InicializaServer();
                 object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				bool value2 = obj3 == null;
-				if (value2)
+				if (obj3 == null)
 				{
 					obj = DBNull.Value;
 				}
@@ -89,27 +86,23 @@ namespace KEd3rcomBD
 
 		public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
 		{
-			bool flag = CommandText == null;
-			if (flag)
+			if (CommandText == null)
 			{
 				CommandText = "";
 			}
-			bool flag2 = Params is DBNull;
-			if (flag2)
+			if (Params is DBNull)
 			{
 				Params = "";
 			}
 			object[] array;
-			bool flag3 = Params is object[] && !(Params is DBNull);
-			if (flag3)
+			if (Params is object[] && !(Params is DBNull))
 			{
 				array = (object[])Params;
 			}
 			else
 			{
 				array = new object[1];
-				bool flag4 = Params != null;
-				if (flag4)
+				if (Params != null)
 				{
 					array[0] = Params;
 				}
@@ -147,8 +140,7 @@ namespace KEd3rcomBD
 		public object AS_DataRequest(string ProviderName, object Data)
 		{
 			object[] array;
-			bool flag = !(Data is DBNull);
-			if (flag)
+			if (!(Data is DBNull))
 			{
 				array = (object[])Data;
 			}
@@ -295,9 +287,8 @@ namespace KEd3rcomBD
 				this.g_data_in = p_data_in;
 				object[] pDataIN = (object[])p_data_in;
 				object[] array;
-				int num = this.com.ProgramLogin(pDataIN, out array, out p_txtError);
+				result = this.com.ProgramLogin(pDataIN, out array, out p_txtError);
 				p_data_out = array;
-				result = num;
 			}
 			catch (FaultException ex)
 			{
@@ -325,8 +316,7 @@ namespace KEd3rcomBD
 		public int Generic(object pDataIN, out object pDataOUT)
 		{
 			object[] array;
-			bool flag = pDataIN is DBNull;
-			if (flag)
+			if (pDataIN is DBNull)
 			{
 				array = new object[1];
 				array[0] = "";
@@ -339,9 +329,8 @@ namespace KEd3rcomBD
 			try
 			{
 				object[] array2;
-				int num = this.com.Generic(array, out array2);
+				result = this.com.Generic(array, out array2);
 				pDataOUT = array2;
-				result = num;
 			}
 			catch (FaultException ex)
 			{
@@ -445,8 +434,7 @@ namespace KEd3rcomBD
 			try
 			{
 				object[] pDataIN2 = (object[])pDataIN;
-				int num = this.com.GenerarRMT(pDataIN2);
-				result = num;
+				result = this.com.GenerarRMT(pDataIN2);
 			}
 			catch (FaultException ex)
 			{
@@ -499,9 +487,8 @@ namespace KEd3rcomBD
 			{
 				object[] pDataIN2 = (object[])pDataIN;
 				object[] array;
-				int num = this.com.EjecutarSQL(pDataIN2, out array, out pStError);
+				result = this.com.EjecutarSQL(pDataIN2, out array, out pStError);
 				pDataOUT = array;
-				result = num;
 			}
 			catch (FaultException ex)
 			{
@@ -512,9 +499,8 @@ namespace KEd3rcomBD
                 InicializaServer();
                 object[] pDataIN3 = (object[])pDataIN;
                 object[] array2;
-                int num2 = this.com.EjecutarSQL(pDataIN3, out array2, out pStError);
+                result = this.com.EjecutarSQL(pDataIN3, out array2, out pStError);
                 pDataOUT = array2;
-                result = num2;
 			}
 			catch (TimeoutException ex3)
 			{
@@ -533,12 +519,10 @@ namespace KEd3rcomBD
 
 		public void Dispose()
 		{
-			bool flag = this.com != null;
-			if (flag)
+			if (this.com != null)
 			{
 				IClientChannel channel = (IClientChannel)this.com;
-				bool flag2 = channel.State == CommunicationState.Faulted;
-				if (flag2)
+				if (channel.State == CommunicationState.Faulted)
 				{
 					channel.Abort();
 				}
