@@ -62,8 +62,8 @@ namespace KEd3rcomBD
 			}
 			catch (CommunicationException)
 			{
-                InicializaServer();
-                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				InicializaServer();
+				object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 				if (obj3 == null)
 				{
 					obj = DBNull.Value;
@@ -109,9 +109,9 @@ namespace KEd3rcomBD
 			}
 			try
 			{
-                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
-                Params = "";
-                return obj2;
+				object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
+				Params = "";
+				return obj2;
 			}
 			catch (FaultException ex)
 			{
@@ -119,17 +119,17 @@ namespace KEd3rcomBD
 			}
 			catch (CommunicationException)
 			{
-                InicializaServer();
-                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
-                Params = "";
-                return obj3;
+				InicializaServer();
+				object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
+				Params = "";
+				return obj3;
 			}
 			catch (TimeoutException)
 			{
-                InicializaServer();
-                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
-                Params = "";
-                return obj4;
+				InicializaServer();
+				object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref array, ref OwnerData);
+				Params = "";
+				return obj4;
 			}
 			catch (Exception ex2)
 			{
@@ -160,8 +160,8 @@ namespace KEd3rcomBD
 			}
 			catch (CommunicationException)
 			{
-                InicializaServer();
-                obj = this.com.AS_DataRequest(ProviderName, array);
+				InicializaServer();
+				obj = this.com.AS_DataRequest(ProviderName, array);
 			}
 			catch (TimeoutException ex2)
 			{
@@ -187,8 +187,8 @@ namespace KEd3rcomBD
 			}
 			catch (CommunicationException)
 			{
-                InicializaServer();
-                obj = this.com.AS_GetProviderNames();
+				InicializaServer();
+				obj = this.com.AS_GetProviderNames();
 			}
 			catch (TimeoutException ex2)
 			{
@@ -214,8 +214,8 @@ namespace KEd3rcomBD
 			}
 			catch (CommunicationException)
 			{
-                InicializaServer();
-                result = this.com.AS_GetParams(ProviderName, ref OwnerData);
+				InicializaServer();
+				result = this.com.AS_GetParams(ProviderName, ref OwnerData);
 			}
 			catch (TimeoutException ex2)
 			{
@@ -241,8 +241,8 @@ namespace KEd3rcomBD
 			}
 			catch (CommunicationException)
 			{
-                InicializaServer();
-                result = this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+				InicializaServer();
+				result = this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 			}
 			catch (TimeoutException ex2)
 			{
@@ -496,11 +496,11 @@ namespace KEd3rcomBD
 			}
 			catch (CommunicationException)
 			{
-                InicializaServer();
-                object[] pDataIN3 = (object[])pDataIN;
-                object[] array2;
-                result = this.com.EjecutarSQL(pDataIN3, out array2, out pStError);
-                pDataOUT = array2;
+				InicializaServer();
+				object[] pDataIN3 = (object[])pDataIN;
+				object[] array2;
+				result = this.com.EjecutarSQL(pDataIN3, out array2, out pStError);
+				pDataOUT = array2;
 			}
 			catch (TimeoutException ex3)
 			{
