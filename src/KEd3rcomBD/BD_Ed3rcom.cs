@@ -285,9 +285,8 @@ namespace KEd3rcomBD
 			try
 			{
 				this.g_data_in = p_data_in;
-				object[] pDataIN = (object[])p_data_in;
 				object[] array;
-				result = this.com.ProgramLogin(pDataIN, out array, out p_txtError);
+				result = this.com.ProgramLogin((object[])p_data_in, out array, out p_txtError);
 				p_data_out = array;
 			}
 			catch (FaultException ex)
@@ -405,9 +404,8 @@ namespace KEd3rcomBD
 		{
 			try
 			{
-				object[] pArrPrograma2 = (object[])pArrPrograma;
 				object[] array;
-				this.com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out array);
+				this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out array);
 				pDataOUT = array;
 			}
 			catch (FaultException ex)
@@ -433,8 +431,7 @@ namespace KEd3rcomBD
 			int result;
 			try
 			{
-				object[] pDataIN2 = (object[])pDataIN;
-				result = this.com.GenerarRMT(pDataIN2);
+				result = this.com.GenerarRMT((object[])pDataIN);
 			}
 			catch (FaultException ex)
 			{
@@ -459,8 +456,7 @@ namespace KEd3rcomBD
 		{
 			try
 			{
-				object[] pDataIN2 = (object[])pDataIN;
-				this.com.AsignaEmpresa(pDataIN2);
+				this.com.AsignaEmpresa((object[])pDataIN);
 			}
 			catch (FaultException ex)
 			{
@@ -485,9 +481,8 @@ namespace KEd3rcomBD
 			int result;
 			try
 			{
-				object[] pDataIN2 = (object[])pDataIN;
 				object[] array;
-				result = this.com.EjecutarSQL(pDataIN2, out array, out pStError);
+				result = this.com.EjecutarSQL((object[])pDataIN, out array, out pStError);
 				pDataOUT = array;
 			}
 			catch (FaultException ex)
@@ -497,9 +492,8 @@ namespace KEd3rcomBD
 			catch (CommunicationException)
 			{
 				InicializaServer();
-				object[] pDataIN3 = (object[])pDataIN;
 				object[] array2;
-				result = this.com.EjecutarSQL(pDataIN3, out array2, out pStError);
+				result = this.com.EjecutarSQL((object[])pDataIN, out array2, out pStError);
 				pDataOUT = array2;
 			}
 			catch (TimeoutException ex3)
